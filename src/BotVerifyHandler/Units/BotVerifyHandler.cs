@@ -20,6 +20,13 @@ namespace BotVerifyHandler.Units
 		const string Digits = "0123456789";
 		const int SampleRate = 8000;
 
+		/// <summary>
+		/// libgdiplus, which System.Drawing stands on under Mono, corrupts its memory when two
+		/// threads draw at once, and the host answers requests on many threads: one picture is
+		/// drawn at a time.
+		/// </summary>
+		private static readonly object FDrawing = new object();
+
 		static BotVerifyHandler()
 		{
 			RuntimeHelpers.RunClassConstructor(typeof(Borland.Delphi.Units.System).TypeHandle);
@@ -41,6 +48,7 @@ namespace BotVerifyHandler.Units
 			int width = ImageWidth > 0 ? ImageWidth : 200;
 			int height = ImageHeight > 0 ? ImageHeight : 75;
 			Code = string.IsNullOrEmpty(Text) ? NewKey(KeyLength > 0 ? KeyLength : 6, KeyStyle) : Text;
+			lock (FDrawing)
 			using (Bitmap picture = new Bitmap(width, height))
 			{
 				using (Graphics canvas = Graphics.FromImage(picture))
@@ -101,6 +109,7 @@ namespace BotVerifyHandler.Units
 		/// </summary>
 		public static int SaveToBT(int Button, ref string Data)
 		{
+			lock (FDrawing)
 			using (Bitmap icon = new Bitmap(25, 25))
 			{
 				using (Graphics canvas = Graphics.FromImage(icon))
