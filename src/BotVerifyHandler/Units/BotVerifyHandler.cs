@@ -49,57 +49,59 @@ namespace BotVerifyHandler.Units
 			int height = ImageHeight > 0 ? ImageHeight : 75;
 			Code = string.IsNullOrEmpty(Text) ? NewKey(KeyLength > 0 ? KeyLength : 6, KeyStyle) : Text;
 			lock (FDrawing)
-			using (Bitmap picture = new Bitmap(width, height))
 			{
-				using (Graphics canvas = Graphics.FromImage(picture))
+				using (Bitmap picture = new Bitmap(width, height))
 				{
-					canvas.SmoothingMode = SmoothingMode.AntiAlias;
-					canvas.Clear(Color.FromArgb(225 + DelphiSystem.Random(31), 225 + DelphiSystem.Random(31), 225 + DelphiSystem.Random(31)));
-					DrawNoise(canvas, Style, width, height);
-					using (Font font = new Font(string.IsNullOrEmpty(FontName) ? "Tahoma" : FontName, FontSize > 0 ? FontSize : 26, ToFontStyle(FontStyle)))
+					using (Graphics canvas = Graphics.FromImage(picture))
 					{
-						// Each character has a slot of its own, and moves a little inside it.
-						float slot = (float)width / Code.Length;
-						for (int i = 0; i < Code.Length; i++)
+						canvas.SmoothingMode = SmoothingMode.AntiAlias;
+						canvas.Clear(Color.FromArgb(225 + DelphiSystem.Random(31), 225 + DelphiSystem.Random(31), 225 + DelphiSystem.Random(31)));
+						DrawNoise(canvas, Style, width, height);
+						using (Font font = new Font(string.IsNullOrEmpty(FontName) ? "Tahoma" : FontName, FontSize > 0 ? FontSize : 26, ToFontStyle(FontStyle)))
 						{
-							string character = Code[i].ToString();
-							SizeF size = canvas.MeasureString(character, font);
-							using (Brush brush = new SolidBrush(Color.FromArgb(DelphiSystem.Random(120), DelphiSystem.Random(120), DelphiSystem.Random(120))))
+							// Each character has a slot of its own, and moves a little inside it.
+							float slot = (float)width / Code.Length;
+							for (int i = 0; i < Code.Length; i++)
 							{
-								canvas.DrawString(character, font, brush, slot * i + (slot - size.Width) / 2 + DelphiSystem.Random(7) - 3, (height - size.Height) / 2 + DelphiSystem.Random(11) - 5);
+								string character = Code[i].ToString();
+								SizeF size = canvas.MeasureString(character, font);
+								using (Brush brush = new SolidBrush(Color.FromArgb(DelphiSystem.Random(120), DelphiSystem.Random(120), DelphiSystem.Random(120))))
+								{
+									canvas.DrawString(character, font, brush, slot * i + (slot - size.Width) / 2 + DelphiSystem.Random(7) - 3, (height - size.Height) / 2 + DelphiSystem.Random(11) - 5);
+								}
 							}
 						}
+						int border = ShowBorder ? Math.Max(BorderWidth, 1) : 0;
+						// The unregistered mark.
+						using (Font markFont = new Font(FontFamily.GenericSansSerif, 7))
+						{
+							SizeF size = canvas.MeasureString("Demo", markFont);
+							canvas.DrawString("Demo", markFont, Brushes.Gray, width - border - size.Width, height - border - size.Height);
+						}
+						for (int i = 0; i < border; i++)
+						{
+							canvas.DrawRectangle(Pens.Black, i, i, width - 1 - 2 * i, height - 1 - 2 * i);
+						}
 					}
-					int border = ShowBorder ? Math.Max(BorderWidth, 1) : 0;
-					// The unregistered mark.
-					using (Font markFont = new Font(FontFamily.GenericSansSerif, 7))
+					if (ImageType == (int)TImageType.swf)
 					{
-						SizeF size = canvas.MeasureString("Demo", markFont);
-						canvas.DrawString("Demo", markFont, Brushes.Gray, width - border - size.Width, height - border - size.Height);
+						return ToData(Flash(Save(picture, ImageFormat.Jpeg), width * 20, height * 20), ref Data);
 					}
-					for (int i = 0; i < border; i++)
+					ImageFormat format = ImageFormat.Jpeg;
+					if (ImageType == (int)TImageType.gif)
 					{
-						canvas.DrawRectangle(Pens.Black, i, i, width - 1 - 2 * i, height - 1 - 2 * i);
+						format = ImageFormat.Gif;
 					}
+					if (ImageType == (int)TImageType.bmp)
+					{
+						format = ImageFormat.Bmp;
+					}
+					if (ImageType == (int)TImageType.png)
+					{
+						format = ImageFormat.Png;
+					}
+					return ToData(Save(picture, format), ref Data);
 				}
-				if (ImageType == (int)TImageType.swf)
-				{
-					return ToData(Flash(Save(picture, ImageFormat.Jpeg), width * 20, height * 20), ref Data);
-				}
-				ImageFormat format = ImageFormat.Jpeg;
-				if (ImageType == (int)TImageType.gif)
-				{
-					format = ImageFormat.Gif;
-				}
-				if (ImageType == (int)TImageType.bmp)
-				{
-					format = ImageFormat.Bmp;
-				}
-				if (ImageType == (int)TImageType.png)
-				{
-					format = ImageFormat.Png;
-				}
-				return ToData(Save(picture, format), ref Data);
 			}
 		}
 
@@ -110,13 +112,15 @@ namespace BotVerifyHandler.Units
 		public static int SaveToBT(int Button, ref string Data)
 		{
 			lock (FDrawing)
-			using (Bitmap icon = new Bitmap(25, 25))
 			{
-				using (Graphics canvas = Graphics.FromImage(icon))
+				using (Bitmap icon = new Bitmap(25, 25))
 				{
-					canvas.Clear(Button == 0 ? Color.SteelBlue : Color.SeaGreen);
+					using (Graphics canvas = Graphics.FromImage(icon))
+					{
+						canvas.Clear(Button == 0 ? Color.SteelBlue : Color.SeaGreen);
+					}
+					return ToData(Save(icon, ImageFormat.Gif), ref Data);
 				}
-				return ToData(Save(icon, ImageFormat.Gif), ref Data);
 			}
 		}
 
