@@ -479,7 +479,7 @@ namespace BotVerifyASPNET
 				script += "\tvar image_url = document.getElementById(\"botverify_asp_image\").src;\r";
 				script += "\tvar image_array = image_url.split(\"bot=\");\r";
 				script += "\tvar ran_number= Math.random();\r";
-				script += "     \t  image_url = image_array[0]+\"bot=\"+ran_number+'\">';\r";
+				script += "     \t  image_url = image_array[0]+\"bot=\"+ran_number;\r";
 				script += "    \t  document.getElementById(\"botverify_asp_image\").src = image_url;\r";
 			}
 			else

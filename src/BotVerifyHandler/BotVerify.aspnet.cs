@@ -409,10 +409,9 @@ namespace BotVerifyHandler
 			// Sound
 			if (Borland.Delphi.Units.System.gz(context.Request["cmd"].ToLower(), "createsound") == 0)
 			{
-				// This assumes an image or Flash request earlier in the same session has stored a
-				// code. Without one the session entry is null, and ToString throws an exception
-				// that is not caught in this method.
-				code = context.Session["BotVerify_ASPNET"].ToString();
+				// Without an image or Flash request earlier in the same session no code is stored,
+				// and the sound is empty.
+				code = ToText(context.Session["BotVerify_ASPNET"]);
 				size = BotVerifyHandler.Units.BotVerifyHandler.SaveToWav(code, ref data);
 				context.Response.ContentType = "audio/x-wav";
 				context.Response.AddHeader("Content-Length", size.ToString());

@@ -336,7 +336,7 @@ namespace Borland.Delphi
 			}
 			if (t.Writer != null)
 			{
-				((StreamWriter)t.Writer).BaseStream.Close();
+				((StreamWriter)t.Writer).Close();
 			}
 			// Both fields are cleared even when one was already null, so a later Open starts from
 			// a known state.
