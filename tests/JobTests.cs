@@ -195,10 +195,10 @@ public class JobTests
 		object error = EEndOfFile.EndOfFileMetaclass.Instance.CreateInstance("end");
 		Assert.IsType<EEndOfFile>(error);
 		Assert.Equal("end", ((Exception)error).Message);
-		Assert.Same(ERuntimeError.RuntimeErrorMetaclass.dm, TObjectHelper.ClassParent(EEndOfFile.EndOfFileMetaclass.Instance));
-		Assert.True(TObjectHelper.InheritsFrom(EEndOfFile.EndOfFileMetaclass.Instance, ERuntimeError.RuntimeErrorMetaclass.dm));
-		Assert.False(TObjectHelper.InheritsFrom(ERuntimeError.RuntimeErrorMetaclass.dm, EEndOfFile.EndOfFileMetaclass.Instance));
-		Assert.Equal("Exception", TObjectHelper.ClassName(TObjectHelper.ClassParent(ERuntimeError.RuntimeErrorMetaclass.dm)));
+		Assert.Same(ERuntimeError.RuntimeErrorMetaclass.Prototype, TObjectHelper.ClassParent(EEndOfFile.EndOfFileMetaclass.Instance));
+		Assert.True(TObjectHelper.InheritsFrom(EEndOfFile.EndOfFileMetaclass.Instance, ERuntimeError.RuntimeErrorMetaclass.Prototype));
+		Assert.False(TObjectHelper.InheritsFrom(ERuntimeError.RuntimeErrorMetaclass.Prototype, EEndOfFile.EndOfFileMetaclass.Instance));
+		Assert.Equal("Exception", TObjectHelper.ClassName(TObjectHelper.ClassParent(ERuntimeError.RuntimeErrorMetaclass.Prototype)));
 
 		BotVerifyHandler.BotVerify.BotVerifyClassRef handler = BotVerifyHandler.BotVerify.BotVerifyClassRef.Prototype;
 		Assert.IsType<BotVerifyHandler.BotVerify>(handler.CreateInstance());
@@ -206,7 +206,7 @@ public class JobTests
 		Assert.True(BotVerifyHandler.BotVerify.ClassNameIs(handler, "botverify"));
 		Assert.Equal("Object", TObjectHelper.ClassName(BotVerifyHandler.BotVerify.ClassParent(handler)));
 		Assert.Null(TObjectHelper.ClassParent(BotVerifyHandler.BotVerify.ClassParent(handler)));
-		Assert.False(BotVerifyHandler.BotVerify.InheritsFrom(handler, ERuntimeError.RuntimeErrorMetaclass.dm));
+		Assert.False(BotVerifyHandler.BotVerify.InheritsFrom(handler, ERuntimeError.RuntimeErrorMetaclass.Prototype));
 		Assert.Equal("ProcessRequest", BotVerifyHandler.BotVerify.MethodName(handler, BotVerifyHandler.BotVerify.MethodAddress(handler, "processrequest")));
 		Assert.Null(BotVerifyHandler.BotVerify.MethodAddress(handler, "NoSuchMethod"));
 		Assert.Equal(typeof(BotVerifyHandler.BotVerify), TObjectHelper.ClassInfo(new BotVerifyHandler.BotVerify().ClassType()));

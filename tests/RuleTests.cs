@@ -10,31 +10,31 @@ using DelphiSystem = Borland.Delphi.Units.System;
 public class RuleTests
 {
 	[Fact]
-	public void EmReadsAnIntegerAndWhereItStops()
+	public void ValLongReadsAnIntegerAndWhereItStops()
 	{
 		int code = -1;
-		Assert.Equal(26, DelphiSystem.em("26pt", ref code));
+		Assert.Equal(26, DelphiSystem.ValLong("26pt", ref code));
 		Assert.Equal(3, code);
-		Assert.Equal(0, DelphiSystem.em("pt", ref code));
+		Assert.Equal(0, DelphiSystem.ValLong("pt", ref code));
 		Assert.Equal(1, code);
-		Assert.Equal(-12, DelphiSystem.em("  -12", ref code));
+		Assert.Equal(-12, DelphiSystem.ValLong("  -12", ref code));
 		Assert.Equal(0, code);
-		Assert.Equal(7, DelphiSystem.em("+7", ref code));
+		Assert.Equal(7, DelphiSystem.ValLong("+7", ref code));
 		Assert.Equal(0, code);
-		Assert.Equal(0, DelphiSystem.em("", ref code));
+		Assert.Equal(0, DelphiSystem.ValLong("", ref code));
 		Assert.Equal(1, code);
-		Assert.Equal(0, DelphiSystem.em("-", ref code));
+		Assert.Equal(0, DelphiSystem.ValLong("-", ref code));
 		Assert.Equal(2, code);
 	}
 
 	[Fact]
-	public void GzComparesOrdinallyWithNullAsEmpty()
+	public void WStrCmpComparesOrdinallyWithNullAsEmpty()
 	{
-		Assert.Equal(0, DelphiSystem.gz(null, ""));
-		Assert.Equal(0, DelphiSystem.gz("createimage", "createimage"));
-		Assert.True(DelphiSystem.gz("B", "a") < 0);
-		Assert.True(DelphiSystem.gz("createsound_button", "createsound") > 0);
-		Assert.True(DelphiSystem.gz(null, "a") < 0);
+		Assert.Equal(0, DelphiSystem.WStrCmp(null, ""));
+		Assert.Equal(0, DelphiSystem.WStrCmp("createimage", "createimage"));
+		Assert.True(DelphiSystem.WStrCmp("B", "a") < 0);
+		Assert.True(DelphiSystem.WStrCmp("createsound_button", "createsound") > 0);
+		Assert.True(DelphiSystem.WStrCmp(null, "a") < 0);
 	}
 
 	[Fact]

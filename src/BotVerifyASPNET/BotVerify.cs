@@ -431,8 +431,8 @@ namespace BotVerifyASPNET
 		{
 			object storedKey = this.Page.Session["BotVerify_ASPNET"];
 			string key = storedKey == null ? "" : storedKey.ToString();
-			// The check is accepted only when gz returns 0.
-			bool result = key != "" && Borland.Delphi.Units.System.gz(InputStr.ToUpper(), key.ToUpper()) == 0;
+			// The check is accepted only when WStrCmp returns 0.
+			bool result = key != "" && Borland.Delphi.Units.System.WStrCmp(InputStr.ToUpper(), key.ToUpper()) == 0;
 			this.Page.Session["BotVerify_ASPNET"] = "";
 			return result;
 		}
@@ -528,7 +528,7 @@ namespace BotVerifyASPNET
 		}
 
 		/// <summary>
-		/// Returns 26, the constructor's default size, when em yields 0 or throws.
+		/// Returns 26, the constructor's default size, when ValLong yields 0 or throws.
 		/// </summary>
 		private static int ParseFontSize(string St)
 		{
@@ -536,7 +536,7 @@ namespace BotVerifyASPNET
 			int code = 0;
 			try
 			{
-				result = Borland.Delphi.Units.System.em(St, ref code);
+				result = Borland.Delphi.Units.System.ValLong(St, ref code);
 				if (result == 0)
 				{
 					result = 26;

@@ -23,7 +23,7 @@ namespace BotVerifyHandler
 			int style = default, borderWidth = default, imageWidth = default, imageHeight = default;
 			bool showBorder = default;
 			// JPEG
-			if (Borland.Delphi.Units.System.gz(context.Request["cmd"].ToLower(), "createimage") == 0)
+			if (Borland.Delphi.Units.System.WStrCmp(context.Request["cmd"].ToLower(), "createimage") == 0)
 			{
 				// The text argument is always empty on this path.
 				text = "";
@@ -37,8 +37,8 @@ namespace BotVerifyHandler
 				catch (System.Exception ex)
 				{
 					object wrapped = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
-					Borland.Delphi.Units.System.ec = wrapped;
-					Borland.Delphi.Units.System.ec = null;
+					Borland.Delphi.Units.System.ExceptObject = wrapped;
+					Borland.Delphi.Units.System.ExceptObject = null;
 				}
 				try
 				{
@@ -47,8 +47,8 @@ namespace BotVerifyHandler
 				catch (System.Exception ex)
 				{
 					object wrapped = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
-					Borland.Delphi.Units.System.ec = wrapped;
-					Borland.Delphi.Units.System.ec = null;
+					Borland.Delphi.Units.System.ExceptObject = wrapped;
+					Borland.Delphi.Units.System.ExceptObject = null;
 				}
 				try
 				{
@@ -57,8 +57,8 @@ namespace BotVerifyHandler
 				catch (System.Exception ex)
 				{
 					object wrapped = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
-					Borland.Delphi.Units.System.ec = wrapped;
-					Borland.Delphi.Units.System.ec = null;
+					Borland.Delphi.Units.System.ExceptObject = wrapped;
+					Borland.Delphi.Units.System.ExceptObject = null;
 				}
 				try
 				{
@@ -67,14 +67,14 @@ namespace BotVerifyHandler
 				catch (System.Exception ex)
 				{
 					object wrapped = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
-					Borland.Delphi.Units.System.ec = wrapped;
-					Borland.Delphi.Units.System.ec = null;
+					Borland.Delphi.Units.System.ExceptObject = wrapped;
+					Borland.Delphi.Units.System.ExceptObject = null;
 				}
 				try
 				{
 					// A missing session key yields null, and calling ToString on it throws
 					// NullReferenceException. The catch below absorbs this, so imageType stays 0.
-					if (Borland.Delphi.Units.System.gz(context.Session["BotVerify_ImageType"].ToString(), "") != 0)
+					if (Borland.Delphi.Units.System.WStrCmp(context.Session["BotVerify_ImageType"].ToString(), "") != 0)
 					{
 						// A value that is present but not numeric, for example "abc", falls back
 						// to 0 inside ToInteger rather than throwing.
@@ -84,12 +84,12 @@ namespace BotVerifyHandler
 				catch (System.Exception ex)
 				{
 					object wrapped = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
-					Borland.Delphi.Units.System.ec = wrapped;
-					Borland.Delphi.Units.System.ec = null;
+					Borland.Delphi.Units.System.ExceptObject = wrapped;
+					Borland.Delphi.Units.System.ExceptObject = null;
 				}
 				try
 				{
-					if (Borland.Delphi.Units.System.gz(context.Session["BotVerify_FontSize"].ToString(), "") != 0)
+					if (Borland.Delphi.Units.System.WStrCmp(context.Session["BotVerify_FontSize"].ToString(), "") != 0)
 					{
 						fontSize = ToInteger(context.Session["BotVerify_FontSize"], 0);
 					}
@@ -97,12 +97,12 @@ namespace BotVerifyHandler
 				catch (System.Exception ex)
 				{
 					object wrapped = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
-					Borland.Delphi.Units.System.ec = wrapped;
-					Borland.Delphi.Units.System.ec = null;
+					Borland.Delphi.Units.System.ExceptObject = wrapped;
+					Borland.Delphi.Units.System.ExceptObject = null;
 				}
 				try
 				{
-					if (Borland.Delphi.Units.System.gz(context.Session["BotVerify_KeyLength"].ToString(), "") != 0)
+					if (Borland.Delphi.Units.System.WStrCmp(context.Session["BotVerify_KeyLength"].ToString(), "") != 0)
 					{
 						keyLength = ToInteger(context.Session["BotVerify_KeyLength"], 0);
 					}
@@ -110,12 +110,12 @@ namespace BotVerifyHandler
 				catch (System.Exception ex)
 				{
 					object wrapped = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
-					Borland.Delphi.Units.System.ec = wrapped;
-					Borland.Delphi.Units.System.ec = null;
+					Borland.Delphi.Units.System.ExceptObject = wrapped;
+					Borland.Delphi.Units.System.ExceptObject = null;
 				}
 				try
 				{
-					if (Borland.Delphi.Units.System.gz(context.Session["BotVerify_KeyStyle"].ToString(), "") != 0)
+					if (Borland.Delphi.Units.System.WStrCmp(context.Session["BotVerify_KeyStyle"].ToString(), "") != 0)
 					{
 						keyStyle = ToInteger(context.Session["BotVerify_KeyStyle"], 0);
 					}
@@ -123,12 +123,12 @@ namespace BotVerifyHandler
 				catch (System.Exception ex)
 				{
 					object wrapped = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
-					Borland.Delphi.Units.System.ec = wrapped;
-					Borland.Delphi.Units.System.ec = null;
+					Borland.Delphi.Units.System.ExceptObject = wrapped;
+					Borland.Delphi.Units.System.ExceptObject = null;
 				}
 				try
 				{
-					if (Borland.Delphi.Units.System.gz(context.Session["BotVerify_Style"].ToString(), "") != 0)
+					if (Borland.Delphi.Units.System.WStrCmp(context.Session["BotVerify_Style"].ToString(), "") != 0)
 					{
 						style = ToInteger(context.Session["BotVerify_Style"], 0);
 					}
@@ -136,12 +136,12 @@ namespace BotVerifyHandler
 				catch (System.Exception ex)
 				{
 					object wrapped = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
-					Borland.Delphi.Units.System.ec = wrapped;
-					Borland.Delphi.Units.System.ec = null;
+					Borland.Delphi.Units.System.ExceptObject = wrapped;
+					Borland.Delphi.Units.System.ExceptObject = null;
 				}
 				try
 				{
-					if (Borland.Delphi.Units.System.gz(context.Session["BotVerify_BorderWidth"].ToString(), "") != 0)
+					if (Borland.Delphi.Units.System.WStrCmp(context.Session["BotVerify_BorderWidth"].ToString(), "") != 0)
 					{
 						borderWidth = ToInteger(context.Session["BotVerify_BorderWidth"], 0);
 					}
@@ -149,14 +149,14 @@ namespace BotVerifyHandler
 				catch (System.Exception ex)
 				{
 					object wrapped = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
-					Borland.Delphi.Units.System.ec = wrapped;
-					Borland.Delphi.Units.System.ec = null;
+					Borland.Delphi.Units.System.ExceptObject = wrapped;
+					Borland.Delphi.Units.System.ExceptObject = null;
 				}
 				try
 				{
 					// ShowBorder uses ToBoolean. A present but unparsable value becomes true, not
 					// false. Only a missing key leaves showBorder false.
-					if (Borland.Delphi.Units.System.gz(context.Session["BotVerify_ShowBorder"].ToString(), "") != 0)
+					if (Borland.Delphi.Units.System.WStrCmp(context.Session["BotVerify_ShowBorder"].ToString(), "") != 0)
 					{
 						showBorder = ToBoolean(context.Session["BotVerify_ShowBorder"]);
 					}
@@ -164,12 +164,12 @@ namespace BotVerifyHandler
 				catch (System.Exception ex)
 				{
 					object wrapped = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
-					Borland.Delphi.Units.System.ec = wrapped;
-					Borland.Delphi.Units.System.ec = null;
+					Borland.Delphi.Units.System.ExceptObject = wrapped;
+					Borland.Delphi.Units.System.ExceptObject = null;
 				}
 				try
 				{
-					if (Borland.Delphi.Units.System.gz(context.Session["BotVerify_ImageWidth"].ToString(), "") != 0)
+					if (Borland.Delphi.Units.System.WStrCmp(context.Session["BotVerify_ImageWidth"].ToString(), "") != 0)
 					{
 						imageWidth = ToInteger(context.Session["BotVerify_ImageWidth"], 0);
 					}
@@ -177,12 +177,12 @@ namespace BotVerifyHandler
 				catch (System.Exception ex)
 				{
 					object wrapped = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
-					Borland.Delphi.Units.System.ec = wrapped;
-					Borland.Delphi.Units.System.ec = null;
+					Borland.Delphi.Units.System.ExceptObject = wrapped;
+					Borland.Delphi.Units.System.ExceptObject = null;
 				}
 				try
 				{
-					if (Borland.Delphi.Units.System.gz(context.Session["BotVerify_ImageHeight"].ToString(), "") != 0)
+					if (Borland.Delphi.Units.System.WStrCmp(context.Session["BotVerify_ImageHeight"].ToString(), "") != 0)
 					{
 						imageHeight = ToInteger(context.Session["BotVerify_ImageHeight"], 0);
 					}
@@ -190,8 +190,8 @@ namespace BotVerifyHandler
 				catch (System.Exception ex)
 				{
 					object wrapped = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
-					Borland.Delphi.Units.System.ec = wrapped;
-					Borland.Delphi.Units.System.ec = null;
+					Borland.Delphi.Units.System.ExceptObject = wrapped;
+					Borland.Delphi.Units.System.ExceptObject = null;
 				}
 				// data and code are filled by reference. size is the byte count used both for
 				// Content-Length and for trimming data into the byte array, so the two always
@@ -210,7 +210,7 @@ namespace BotVerifyHandler
 				context.Response.BinaryWrite(bytes);
 			}
 			// Flash
-			if (Borland.Delphi.Units.System.gz(context.Request["cmd"].ToLower(), "createflash") == 0)
+			if (Borland.Delphi.Units.System.WStrCmp(context.Request["cmd"].ToLower(), "createflash") == 0)
 			{
 				// The Flash branch reads exactly the same settings and calls the same SaveToImage
 				// as the JPEG branch. Only the declared content type differs, so any change to the
@@ -223,8 +223,8 @@ namespace BotVerifyHandler
 				catch (System.Exception ex)
 				{
 					object wrapped = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
-					Borland.Delphi.Units.System.ec = wrapped;
-					Borland.Delphi.Units.System.ec = null;
+					Borland.Delphi.Units.System.ExceptObject = wrapped;
+					Borland.Delphi.Units.System.ExceptObject = null;
 				}
 				try
 				{
@@ -233,8 +233,8 @@ namespace BotVerifyHandler
 				catch (System.Exception ex)
 				{
 					object wrapped = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
-					Borland.Delphi.Units.System.ec = wrapped;
-					Borland.Delphi.Units.System.ec = null;
+					Borland.Delphi.Units.System.ExceptObject = wrapped;
+					Borland.Delphi.Units.System.ExceptObject = null;
 				}
 				try
 				{
@@ -243,8 +243,8 @@ namespace BotVerifyHandler
 				catch (System.Exception ex)
 				{
 					object wrapped = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
-					Borland.Delphi.Units.System.ec = wrapped;
-					Borland.Delphi.Units.System.ec = null;
+					Borland.Delphi.Units.System.ExceptObject = wrapped;
+					Borland.Delphi.Units.System.ExceptObject = null;
 				}
 				try
 				{
@@ -253,12 +253,12 @@ namespace BotVerifyHandler
 				catch (System.Exception ex)
 				{
 					object wrapped = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
-					Borland.Delphi.Units.System.ec = wrapped;
-					Borland.Delphi.Units.System.ec = null;
+					Borland.Delphi.Units.System.ExceptObject = wrapped;
+					Borland.Delphi.Units.System.ExceptObject = null;
 				}
 				try
 				{
-					if (Borland.Delphi.Units.System.gz(context.Session["BotVerify_ImageType"].ToString(), "") != 0)
+					if (Borland.Delphi.Units.System.WStrCmp(context.Session["BotVerify_ImageType"].ToString(), "") != 0)
 					{
 						imageType = ToInteger(context.Session["BotVerify_ImageType"], 0);
 					}
@@ -266,12 +266,12 @@ namespace BotVerifyHandler
 				catch (System.Exception ex)
 				{
 					object wrapped = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
-					Borland.Delphi.Units.System.ec = wrapped;
-					Borland.Delphi.Units.System.ec = null;
+					Borland.Delphi.Units.System.ExceptObject = wrapped;
+					Borland.Delphi.Units.System.ExceptObject = null;
 				}
 				try
 				{
-					if (Borland.Delphi.Units.System.gz(context.Session["BotVerify_FontSize"].ToString(), "") != 0)
+					if (Borland.Delphi.Units.System.WStrCmp(context.Session["BotVerify_FontSize"].ToString(), "") != 0)
 					{
 						fontSize = ToInteger(context.Session["BotVerify_FontSize"], 0);
 					}
@@ -279,12 +279,12 @@ namespace BotVerifyHandler
 				catch (System.Exception ex)
 				{
 					object wrapped = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
-					Borland.Delphi.Units.System.ec = wrapped;
-					Borland.Delphi.Units.System.ec = null;
+					Borland.Delphi.Units.System.ExceptObject = wrapped;
+					Borland.Delphi.Units.System.ExceptObject = null;
 				}
 				try
 				{
-					if (Borland.Delphi.Units.System.gz(context.Session["BotVerify_KeyLength"].ToString(), "") != 0)
+					if (Borland.Delphi.Units.System.WStrCmp(context.Session["BotVerify_KeyLength"].ToString(), "") != 0)
 					{
 						keyLength = ToInteger(context.Session["BotVerify_KeyLength"], 0);
 					}
@@ -292,12 +292,12 @@ namespace BotVerifyHandler
 				catch (System.Exception ex)
 				{
 					object wrapped = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
-					Borland.Delphi.Units.System.ec = wrapped;
-					Borland.Delphi.Units.System.ec = null;
+					Borland.Delphi.Units.System.ExceptObject = wrapped;
+					Borland.Delphi.Units.System.ExceptObject = null;
 				}
 				try
 				{
-					if (Borland.Delphi.Units.System.gz(context.Session["BotVerify_KeyStyle"].ToString(), "") != 0)
+					if (Borland.Delphi.Units.System.WStrCmp(context.Session["BotVerify_KeyStyle"].ToString(), "") != 0)
 					{
 						keyStyle = ToInteger(context.Session["BotVerify_KeyStyle"], 0);
 					}
@@ -305,12 +305,12 @@ namespace BotVerifyHandler
 				catch (System.Exception ex)
 				{
 					object wrapped = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
-					Borland.Delphi.Units.System.ec = wrapped;
-					Borland.Delphi.Units.System.ec = null;
+					Borland.Delphi.Units.System.ExceptObject = wrapped;
+					Borland.Delphi.Units.System.ExceptObject = null;
 				}
 				try
 				{
-					if (Borland.Delphi.Units.System.gz(context.Session["BotVerify_Style"].ToString(), "") != 0)
+					if (Borland.Delphi.Units.System.WStrCmp(context.Session["BotVerify_Style"].ToString(), "") != 0)
 					{
 						style = ToInteger(context.Session["BotVerify_Style"], 0);
 					}
@@ -318,12 +318,12 @@ namespace BotVerifyHandler
 				catch (System.Exception ex)
 				{
 					object wrapped = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
-					Borland.Delphi.Units.System.ec = wrapped;
-					Borland.Delphi.Units.System.ec = null;
+					Borland.Delphi.Units.System.ExceptObject = wrapped;
+					Borland.Delphi.Units.System.ExceptObject = null;
 				}
 				try
 				{
-					if (Borland.Delphi.Units.System.gz(context.Session["BotVerify_BorderWidth"].ToString(), "") != 0)
+					if (Borland.Delphi.Units.System.WStrCmp(context.Session["BotVerify_BorderWidth"].ToString(), "") != 0)
 					{
 						borderWidth = ToInteger(context.Session["BotVerify_BorderWidth"], 0);
 					}
@@ -331,12 +331,12 @@ namespace BotVerifyHandler
 				catch (System.Exception ex)
 				{
 					object wrapped = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
-					Borland.Delphi.Units.System.ec = wrapped;
-					Borland.Delphi.Units.System.ec = null;
+					Borland.Delphi.Units.System.ExceptObject = wrapped;
+					Borland.Delphi.Units.System.ExceptObject = null;
 				}
 				try
 				{
-					if (Borland.Delphi.Units.System.gz(context.Session["BotVerify_ShowBorder"].ToString(), "") != 0)
+					if (Borland.Delphi.Units.System.WStrCmp(context.Session["BotVerify_ShowBorder"].ToString(), "") != 0)
 					{
 						showBorder = ToBoolean(context.Session["BotVerify_ShowBorder"]);
 					}
@@ -344,12 +344,12 @@ namespace BotVerifyHandler
 				catch (System.Exception ex)
 				{
 					object wrapped = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
-					Borland.Delphi.Units.System.ec = wrapped;
-					Borland.Delphi.Units.System.ec = null;
+					Borland.Delphi.Units.System.ExceptObject = wrapped;
+					Borland.Delphi.Units.System.ExceptObject = null;
 				}
 				try
 				{
-					if (Borland.Delphi.Units.System.gz(context.Session["BotVerify_ImageWidth"].ToString(), "") != 0)
+					if (Borland.Delphi.Units.System.WStrCmp(context.Session["BotVerify_ImageWidth"].ToString(), "") != 0)
 					{
 						imageWidth = ToInteger(context.Session["BotVerify_ImageWidth"], 0);
 					}
@@ -357,12 +357,12 @@ namespace BotVerifyHandler
 				catch (System.Exception ex)
 				{
 					object wrapped = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
-					Borland.Delphi.Units.System.ec = wrapped;
-					Borland.Delphi.Units.System.ec = null;
+					Borland.Delphi.Units.System.ExceptObject = wrapped;
+					Borland.Delphi.Units.System.ExceptObject = null;
 				}
 				try
 				{
-					if (Borland.Delphi.Units.System.gz(context.Session["BotVerify_ImageHeight"].ToString(), "") != 0)
+					if (Borland.Delphi.Units.System.WStrCmp(context.Session["BotVerify_ImageHeight"].ToString(), "") != 0)
 					{
 						imageHeight = ToInteger(context.Session["BotVerify_ImageHeight"], 0);
 					}
@@ -370,8 +370,8 @@ namespace BotVerifyHandler
 				catch (System.Exception ex)
 				{
 					object wrapped = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
-					Borland.Delphi.Units.System.ec = wrapped;
-					Borland.Delphi.Units.System.ec = null;
+					Borland.Delphi.Units.System.ExceptObject = wrapped;
+					Borland.Delphi.Units.System.ExceptObject = null;
 				}
 				size = BotVerifyHandler.Units.BotVerifyHandler.SaveToImage(fontName, fontStyle, registerName, registerKey, imageType, fontSize, keyLength, keyStyle, style, borderWidth, imageWidth, imageHeight, showBorder, text, ref data, ref code);
 				// As with the JPEG path, this overwrites the stored code, so the sound always
@@ -386,7 +386,7 @@ namespace BotVerifyHandler
 				context.Response.BinaryWrite(bytes);
 			}
 			// Image Buttons
-			if (Borland.Delphi.Units.System.gz(context.Request["cmd"].ToLower(), "createrefresh_button") == 0)
+			if (Borland.Delphi.Units.System.WStrCmp(context.Request["cmd"].ToLower(), "createrefresh_button") == 0)
 			{
 				// The button icons depend on no session state and send no no-cache headers, so
 				// they may be cached.
@@ -398,7 +398,7 @@ namespace BotVerifyHandler
 				bytes = BotVerifyHandler.Units.BotVerifyHandler.ArrOfByte(data, size);
 				context.Response.BinaryWrite(bytes);
 			}
-			if (Borland.Delphi.Units.System.gz(context.Request["cmd"].ToLower(), "createsound_button") == 0)
+			if (Borland.Delphi.Units.System.WStrCmp(context.Request["cmd"].ToLower(), "createsound_button") == 0)
 			{
 				context.Response.ContentType = "image/gif";
 				size = BotVerifyHandler.Units.BotVerifyHandler.SaveToBT(1, ref data);
@@ -407,7 +407,7 @@ namespace BotVerifyHandler
 				context.Response.BinaryWrite(bytes);
 			}
 			// Sound
-			if (Borland.Delphi.Units.System.gz(context.Request["cmd"].ToLower(), "createsound") == 0)
+			if (Borland.Delphi.Units.System.WStrCmp(context.Request["cmd"].ToLower(), "createsound") == 0)
 			{
 				// Without an image or Flash request earlier in the same session no code is stored,
 				// and the sound is empty.
@@ -537,9 +537,9 @@ namespace BotVerifyHandler
 				// Unwraps non-Exception throwables so that the stored object is the actual thrown
 				// value. It is cleared again right after, and the failure itself is discarded.
 				object wrapped = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
-				Borland.Delphi.Units.System.ec = wrapped;
+				Borland.Delphi.Units.System.ExceptObject = wrapped;
 				result = defaultValue;
-				Borland.Delphi.Units.System.ec = null;
+				Borland.Delphi.Units.System.ExceptObject = null;
 			}
 			return result;
 		}
@@ -558,9 +558,9 @@ namespace BotVerifyHandler
 			catch (System.Exception ex)
 			{
 				object wrapped = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
-				Borland.Delphi.Units.System.ec = wrapped;
+				Borland.Delphi.Units.System.ExceptObject = wrapped;
 				result = true;
-				Borland.Delphi.Units.System.ec = null;
+				Borland.Delphi.Units.System.ExceptObject = null;
 			}
 			return result;
 		}
@@ -579,9 +579,9 @@ namespace BotVerifyHandler
 			catch (System.Exception ex)
 			{
 				object wrapped = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
-				Borland.Delphi.Units.System.ec = wrapped;
+				Borland.Delphi.Units.System.ExceptObject = wrapped;
 				result = "";
-				Borland.Delphi.Units.System.ec = null;
+				Borland.Delphi.Units.System.ExceptObject = null;
 			}
 			return result;
 		}

@@ -33,7 +33,7 @@ namespace Borland.Delphi
 		[CLSCompliant(false)]
 		public class RuntimeErrorMetaclass : ClassRef
 		{
-			public static ERuntimeError.RuntimeErrorMetaclass dm;
+			public static ERuntimeError.RuntimeErrorMetaclass Prototype;
 
 			public RuntimeErrorMetaclass()
 			{
@@ -41,11 +41,11 @@ namespace Borland.Delphi
 			}
 
 			/// <summary>
-			/// dm is set before the exception's class constructor runs.
+			/// Prototype is set before the exception's class constructor runs.
 			/// </summary>
 			static RuntimeErrorMetaclass()
 			{
-				dm = new ERuntimeError.RuntimeErrorMetaclass();
+				Prototype = new ERuntimeError.RuntimeErrorMetaclass();
 				RuntimeHelpers.RunClassConstructor(typeof(ERuntimeError).TypeHandle);
 			}
 		}

@@ -49,7 +49,7 @@ namespace Borland.Delphi
 			public EndOfFileMetaclass()
 			{
 				this.FInstanceTypeHandle = typeof(EEndOfFile).TypeHandle;
-				this.FClassParent = ERuntimeError.RuntimeErrorMetaclass.dm;
+				this.FClassParent = ERuntimeError.RuntimeErrorMetaclass.Prototype;
 			}
 
 			/// <summary>
@@ -117,7 +117,7 @@ namespace Borland.Delphi
 			public DiskFullMetaclass()
 			{
 				this.FInstanceTypeHandle = typeof(EDiskFull).TypeHandle;
-				this.FClassParent = ERuntimeError.RuntimeErrorMetaclass.dm;
+				this.FClassParent = ERuntimeError.RuntimeErrorMetaclass.Prototype;
 			}
 
 			/// <summary>
@@ -183,7 +183,7 @@ namespace Borland.Delphi
 			public InvalidInputMetaclass()
 			{
 				this.FInstanceTypeHandle = typeof(EInvalidInput).TypeHandle;
-				this.FClassParent = ERuntimeError.RuntimeErrorMetaclass.dm;
+				this.FClassParent = ERuntimeError.RuntimeErrorMetaclass.Prototype;
 			}
 
 			/// <summary>

@@ -9,7 +9,7 @@ namespace Borland.Delphi.Units
 		/// <summary>
 		/// The exception object of the handler now running; catch blocks set it and clear it.
 		/// </summary>
-		public static object ec;
+		public static object ExceptObject;
 
 		private static global::System.Random FRandom;
 
@@ -29,7 +29,7 @@ namespace Borland.Delphi.Units
 		/// <summary>
 		/// Ordinal string comparison with null read as "": 0 when equal.
 		/// </summary>
-		public static int gz(string S1, string S2)
+		public static int WStrCmp(string S1, string S2)
 		{
 			return string.CompareOrdinal(S1 ?? "", S2 ?? "");
 		}
@@ -39,7 +39,7 @@ namespace Borland.Delphi.Units
 		/// whole string was read, else the 1-based position of the first character that was not;
 		/// the result is the number read up to there.
 		/// </summary>
-		public static int em(string S, ref int Code)
+		public static int ValLong(string S, ref int Code)
 		{
 			string s = S ?? "";
 			int i = 0;
