@@ -36,8 +36,7 @@ namespace BotVerifyHandler
 				}
 				catch (System.Exception ex)
 				{
-					object wrapped = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
-					Borland.Delphi.Units.System.ExceptObject = wrapped;
+					Borland.Delphi.Units.System.ExceptObject = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
 					Borland.Delphi.Units.System.ExceptObject = null;
 				}
 				try
@@ -46,8 +45,7 @@ namespace BotVerifyHandler
 				}
 				catch (System.Exception ex)
 				{
-					object wrapped = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
-					Borland.Delphi.Units.System.ExceptObject = wrapped;
+					Borland.Delphi.Units.System.ExceptObject = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
 					Borland.Delphi.Units.System.ExceptObject = null;
 				}
 				try
@@ -56,8 +54,7 @@ namespace BotVerifyHandler
 				}
 				catch (System.Exception ex)
 				{
-					object wrapped = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
-					Borland.Delphi.Units.System.ExceptObject = wrapped;
+					Borland.Delphi.Units.System.ExceptObject = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
 					Borland.Delphi.Units.System.ExceptObject = null;
 				}
 				try
@@ -66,8 +63,7 @@ namespace BotVerifyHandler
 				}
 				catch (System.Exception ex)
 				{
-					object wrapped = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
-					Borland.Delphi.Units.System.ExceptObject = wrapped;
+					Borland.Delphi.Units.System.ExceptObject = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
 					Borland.Delphi.Units.System.ExceptObject = null;
 				}
 				try
@@ -83,8 +79,7 @@ namespace BotVerifyHandler
 				}
 				catch (System.Exception ex)
 				{
-					object wrapped = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
-					Borland.Delphi.Units.System.ExceptObject = wrapped;
+					Borland.Delphi.Units.System.ExceptObject = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
 					Borland.Delphi.Units.System.ExceptObject = null;
 				}
 				try
@@ -96,8 +91,7 @@ namespace BotVerifyHandler
 				}
 				catch (System.Exception ex)
 				{
-					object wrapped = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
-					Borland.Delphi.Units.System.ExceptObject = wrapped;
+					Borland.Delphi.Units.System.ExceptObject = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
 					Borland.Delphi.Units.System.ExceptObject = null;
 				}
 				try
@@ -109,8 +103,7 @@ namespace BotVerifyHandler
 				}
 				catch (System.Exception ex)
 				{
-					object wrapped = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
-					Borland.Delphi.Units.System.ExceptObject = wrapped;
+					Borland.Delphi.Units.System.ExceptObject = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
 					Borland.Delphi.Units.System.ExceptObject = null;
 				}
 				try
@@ -122,8 +115,7 @@ namespace BotVerifyHandler
 				}
 				catch (System.Exception ex)
 				{
-					object wrapped = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
-					Borland.Delphi.Units.System.ExceptObject = wrapped;
+					Borland.Delphi.Units.System.ExceptObject = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
 					Borland.Delphi.Units.System.ExceptObject = null;
 				}
 				try
@@ -135,8 +127,7 @@ namespace BotVerifyHandler
 				}
 				catch (System.Exception ex)
 				{
-					object wrapped = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
-					Borland.Delphi.Units.System.ExceptObject = wrapped;
+					Borland.Delphi.Units.System.ExceptObject = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
 					Borland.Delphi.Units.System.ExceptObject = null;
 				}
 				try
@@ -148,8 +139,7 @@ namespace BotVerifyHandler
 				}
 				catch (System.Exception ex)
 				{
-					object wrapped = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
-					Borland.Delphi.Units.System.ExceptObject = wrapped;
+					Borland.Delphi.Units.System.ExceptObject = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
 					Borland.Delphi.Units.System.ExceptObject = null;
 				}
 				try
@@ -163,8 +153,7 @@ namespace BotVerifyHandler
 				}
 				catch (System.Exception ex)
 				{
-					object wrapped = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
-					Borland.Delphi.Units.System.ExceptObject = wrapped;
+					Borland.Delphi.Units.System.ExceptObject = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
 					Borland.Delphi.Units.System.ExceptObject = null;
 				}
 				try
@@ -176,8 +165,7 @@ namespace BotVerifyHandler
 				}
 				catch (System.Exception ex)
 				{
-					object wrapped = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
-					Borland.Delphi.Units.System.ExceptObject = wrapped;
+					Borland.Delphi.Units.System.ExceptObject = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
 					Borland.Delphi.Units.System.ExceptObject = null;
 				}
 				try
@@ -189,8 +177,7 @@ namespace BotVerifyHandler
 				}
 				catch (System.Exception ex)
 				{
-					object wrapped = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
-					Borland.Delphi.Units.System.ExceptObject = wrapped;
+					Borland.Delphi.Units.System.ExceptObject = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
 					Borland.Delphi.Units.System.ExceptObject = null;
 				}
 				// data and code are filled by reference. size is the byte count used both for
@@ -222,8 +209,7 @@ namespace BotVerifyHandler
 				}
 				catch (System.Exception ex)
 				{
-					object wrapped = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
-					Borland.Delphi.Units.System.ExceptObject = wrapped;
+					Borland.Delphi.Units.System.ExceptObject = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
 					Borland.Delphi.Units.System.ExceptObject = null;
 				}
 				try
@@ -232,8 +218,7 @@ namespace BotVerifyHandler
 				}
 				catch (System.Exception ex)
 				{
-					object wrapped = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
-					Borland.Delphi.Units.System.ExceptObject = wrapped;
+					Borland.Delphi.Units.System.ExceptObject = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
 					Borland.Delphi.Units.System.ExceptObject = null;
 				}
 				try
@@ -242,8 +227,7 @@ namespace BotVerifyHandler
 				}
 				catch (System.Exception ex)
 				{
-					object wrapped = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
-					Borland.Delphi.Units.System.ExceptObject = wrapped;
+					Borland.Delphi.Units.System.ExceptObject = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
 					Borland.Delphi.Units.System.ExceptObject = null;
 				}
 				try
@@ -252,8 +236,7 @@ namespace BotVerifyHandler
 				}
 				catch (System.Exception ex)
 				{
-					object wrapped = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
-					Borland.Delphi.Units.System.ExceptObject = wrapped;
+					Borland.Delphi.Units.System.ExceptObject = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
 					Borland.Delphi.Units.System.ExceptObject = null;
 				}
 				try
@@ -265,8 +248,7 @@ namespace BotVerifyHandler
 				}
 				catch (System.Exception ex)
 				{
-					object wrapped = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
-					Borland.Delphi.Units.System.ExceptObject = wrapped;
+					Borland.Delphi.Units.System.ExceptObject = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
 					Borland.Delphi.Units.System.ExceptObject = null;
 				}
 				try
@@ -278,8 +260,7 @@ namespace BotVerifyHandler
 				}
 				catch (System.Exception ex)
 				{
-					object wrapped = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
-					Borland.Delphi.Units.System.ExceptObject = wrapped;
+					Borland.Delphi.Units.System.ExceptObject = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
 					Borland.Delphi.Units.System.ExceptObject = null;
 				}
 				try
@@ -291,8 +272,7 @@ namespace BotVerifyHandler
 				}
 				catch (System.Exception ex)
 				{
-					object wrapped = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
-					Borland.Delphi.Units.System.ExceptObject = wrapped;
+					Borland.Delphi.Units.System.ExceptObject = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
 					Borland.Delphi.Units.System.ExceptObject = null;
 				}
 				try
@@ -304,8 +284,7 @@ namespace BotVerifyHandler
 				}
 				catch (System.Exception ex)
 				{
-					object wrapped = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
-					Borland.Delphi.Units.System.ExceptObject = wrapped;
+					Borland.Delphi.Units.System.ExceptObject = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
 					Borland.Delphi.Units.System.ExceptObject = null;
 				}
 				try
@@ -317,8 +296,7 @@ namespace BotVerifyHandler
 				}
 				catch (System.Exception ex)
 				{
-					object wrapped = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
-					Borland.Delphi.Units.System.ExceptObject = wrapped;
+					Borland.Delphi.Units.System.ExceptObject = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
 					Borland.Delphi.Units.System.ExceptObject = null;
 				}
 				try
@@ -330,8 +308,7 @@ namespace BotVerifyHandler
 				}
 				catch (System.Exception ex)
 				{
-					object wrapped = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
-					Borland.Delphi.Units.System.ExceptObject = wrapped;
+					Borland.Delphi.Units.System.ExceptObject = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
 					Borland.Delphi.Units.System.ExceptObject = null;
 				}
 				try
@@ -343,8 +320,7 @@ namespace BotVerifyHandler
 				}
 				catch (System.Exception ex)
 				{
-					object wrapped = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
-					Borland.Delphi.Units.System.ExceptObject = wrapped;
+					Borland.Delphi.Units.System.ExceptObject = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
 					Borland.Delphi.Units.System.ExceptObject = null;
 				}
 				try
@@ -356,8 +332,7 @@ namespace BotVerifyHandler
 				}
 				catch (System.Exception ex)
 				{
-					object wrapped = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
-					Borland.Delphi.Units.System.ExceptObject = wrapped;
+					Borland.Delphi.Units.System.ExceptObject = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
 					Borland.Delphi.Units.System.ExceptObject = null;
 				}
 				try
@@ -369,8 +344,7 @@ namespace BotVerifyHandler
 				}
 				catch (System.Exception ex)
 				{
-					object wrapped = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
-					Borland.Delphi.Units.System.ExceptObject = wrapped;
+					Borland.Delphi.Units.System.ExceptObject = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
 					Borland.Delphi.Units.System.ExceptObject = null;
 				}
 				size = BotVerifyHandler.Units.BotVerifyHandler.SaveToImage(fontName, fontStyle, registerName, registerKey, imageType, fontSize, keyLength, keyStyle, style, borderWidth, imageWidth, imageHeight, showBorder, text, ref data, ref code);
@@ -536,8 +510,7 @@ namespace BotVerifyHandler
 			{
 				// Unwraps non-Exception throwables so that the stored object is the actual thrown
 				// value. It is cleared again right after, and the failure itself is discarded.
-				object wrapped = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
-				Borland.Delphi.Units.System.ExceptObject = wrapped;
+				Borland.Delphi.Units.System.ExceptObject = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
 				result = defaultValue;
 				Borland.Delphi.Units.System.ExceptObject = null;
 			}
@@ -557,8 +530,7 @@ namespace BotVerifyHandler
 			}
 			catch (System.Exception ex)
 			{
-				object wrapped = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
-				Borland.Delphi.Units.System.ExceptObject = wrapped;
+				Borland.Delphi.Units.System.ExceptObject = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
 				result = true;
 				Borland.Delphi.Units.System.ExceptObject = null;
 			}
@@ -578,8 +550,7 @@ namespace BotVerifyHandler
 			}
 			catch (System.Exception ex)
 			{
-				object wrapped = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
-				Borland.Delphi.Units.System.ExceptObject = wrapped;
+				Borland.Delphi.Units.System.ExceptObject = ex is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) ex).WrappedException : ex;
 				result = "";
 				Borland.Delphi.Units.System.ExceptObject = null;
 			}
