@@ -571,8 +571,7 @@ namespace BotVerifyASPNET
 
 			public virtual object CreateInstance()
 			{
-				object result = new BotVerify();
-				return result;
+				return new BotVerify();
 			}
 		}
 	}

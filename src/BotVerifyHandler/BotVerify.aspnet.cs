@@ -411,8 +411,7 @@ namespace BotVerifyHandler
 		{
 			get
 			{
-				bool b = true;
-				return b;
+				return true;
 			}
 		}
 
@@ -583,8 +582,7 @@ namespace BotVerifyHandler
 			/// </summary>
 			public virtual object CreateInstance()
 			{	// Constructor BotVerify.Create
-				object b = new BotVerify();
-				return b;
+				return new BotVerify();
 			}
 		}
 		#endregion Nested Types

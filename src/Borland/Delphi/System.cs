@@ -64,20 +64,17 @@ namespace Borland.Delphi
 
 			public virtual object CreateInstance()
 			{
-				object result = new EEndOfFile();
-				return result;
+				return new EEndOfFile();
 			}
 
 			public virtual object CreateInstance(string message)
 			{
-				object result = new EEndOfFile(message);
-				return result;
+				return new EEndOfFile(message);
 			}
 
 			public virtual object CreateInstance(string message, Exception innerException)
 			{
-				object result = new EEndOfFile(message, innerException);
-				return result;
+				return new EEndOfFile(message, innerException);
 			}
 		}
 	}
@@ -131,20 +128,17 @@ namespace Borland.Delphi
 
 			public virtual object CreateInstance()
 			{
-				object result = new EDiskFull();
-				return result;
+				return new EDiskFull();
 			}
 
 			public virtual object CreateInstance(string message)
 			{
-				object result = new EDiskFull(message);
-				return result;
+				return new EDiskFull(message);
 			}
 
 			public virtual object CreateInstance(string message, Exception innerException)
 			{
-				object result = new EDiskFull(message, innerException);
-				return result;
+				return new EDiskFull(message, innerException);
 			}
 		}
 	}
@@ -197,20 +191,17 @@ namespace Borland.Delphi
 
 			public virtual object CreateInstance()
 			{
-				object result = new EInvalidInput();
-				return result;
+				return new EInvalidInput();
 			}
 
 			public virtual object CreateInstance(string message)
 			{
-				object result = new EInvalidInput(message);
-				return result;
+				return new EInvalidInput(message);
 			}
 
 			public virtual object CreateInstance(string message, Exception innerException)
 			{
-				object result = new EInvalidInput(message, innerException);
-				return result;
+				return new EInvalidInput(message, innerException);
 			}
 		}
 	}
@@ -263,20 +254,17 @@ namespace Borland.Delphi
 
 			public virtual object CreateInstance()
 			{
-				object result = new EClassDelegatorError();
-				return result;
+				return new EClassDelegatorError();
 			}
 
 			public virtual object CreateInstance(string message)
 			{
-				object result = new EClassDelegatorError(message);
-				return result;
+				return new EClassDelegatorError(message);
 			}
 
 			public virtual object CreateInstance(string message, Exception innerException)
 			{
-				object result = new EClassDelegatorError(message, innerException);
-				return result;
+				return new EClassDelegatorError(message, innerException);
 			}
 		}
 	}
@@ -336,7 +324,7 @@ namespace Borland.Delphi
 			}
 			if (t.Writer != null)
 			{
-				((StreamWriter)t.Writer).Close();
+				t.Writer.Close();
 			}
 			// Both fields are cleared even when one was already null, so a later Open starts from
 			// a known state.
@@ -444,8 +432,7 @@ namespace Borland.Delphi
 
 			public virtual object CreateInstance()
 			{
-				object result = new FileTextDevice();
-				return result;
+				return new FileTextDevice();
 			}
 		}
 	}
